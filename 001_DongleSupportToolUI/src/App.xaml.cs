@@ -1,7 +1,6 @@
 using System.Windows;
 using Talsanix.WPF.Controls.MVVM.Commands;
 using Talsanix.WPF.Controls.Utils;
-using Talsanix.WPF.Controls.Validation.Rules;
 using DongleSupportTool.UI.Services;
 using DongleSupportTool.UI.Services.Impl;
 
@@ -20,6 +19,7 @@ namespace DongleSupportTool.UI
 
         public App()
         {
+            log4net.Config.XmlConfigurator.Configure();
             SaveFileDialog = new FileDialogService();
         }
     }

@@ -20,8 +20,8 @@ namespace DongleSupportToolLib
 
         public void AddFiles(IEnumerable<string> files, string dirInZip)
         {
-            // The true argument keeps files out of any directory structure other than dirInZip.
-            _zipFile.AddFiles(files, true, dirInZip);
+            // The false argument keeps files out of any directory structure other than dirInZip.
+            _zipFile.AddFiles(files, false, dirInZip);
         }
 
         public void AddFile(string file, string dirInZip)

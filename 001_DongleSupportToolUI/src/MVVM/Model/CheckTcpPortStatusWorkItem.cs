@@ -90,14 +90,15 @@ namespace DongleSupportTool.UI.MVVM.Model
             socket.Blocking = true;
             try
             {
-                // A refused or unreachable connection throws here. It is logged and rethrown, so
-                // it never reaches the isBlocked result below.
+                // A refused or unreachable connection throws here; it is logged and reported as
+                // blocked.
                 socket.Connect(_host, TCP_PORT);
             }
             catch (SocketException e)
             {
                 Log4NetLogger.LogError(string.Format("Failed to connect to tcp port: {0}", TCP_PORT), e);
-                throw e;
+                socket.Close();
+                return true;
             }
 
             // This is true only if Connect returned without an exception but the socket is not

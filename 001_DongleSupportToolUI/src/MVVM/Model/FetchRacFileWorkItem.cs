@@ -57,8 +57,7 @@ namespace DongleSupportTool.UI.MVVM.Model
 			if (SaveRACFile(fullFilePath))
 			{
 				_tempRACFile = new FileInfo(fullFilePath);
-				// The path argument has no placeholder in the format, so it is not shown.
-				Message = String.Format("RAC file retreived.", fullFilePath);
+				Message = String.Format("RAC file retreived: {0}", fullFilePath);
 				return true;
 			}
 			else

@@ -77,9 +77,8 @@ namespace DongleSupportTool.UI.MVVM.ViewModels
 		    {
 			    if (this._executeAllCommand == null)
 			    {
-				    // Created lazily with no can-execute predicate, so ExecuteAll_CanExecute is
-				    // not consulted by this command.
-				    this._executeAllCommand = new DelegateCommand(this.ExecuteAll_Executed);
+				    // Created lazily; disabled while any item is busy.
+				    this._executeAllCommand = new DelegateCommand(this.ExecuteAll_Executed, this.ExecuteAll_CanExecute);
 				}
 			    return this._executeAllCommand;
 		    }

@@ -1,0 +1,21 @@
+using System.ComponentModel;
+
+namespace Talsanix.WPF.Controls.MVVM
+{
+    /// <summary>
+    /// Base of the view models: raises PropertyChanged by property name.
+    /// </summary>
+    public abstract class ViewModelBase : INotifyPropertyChanged
+    {
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        protected void OnPropertyChanged(string propertyName)
+        {
+            var handler = PropertyChanged;
+            if (handler != null)
+            {
+                handler(this, new PropertyChangedEventArgs(propertyName));
+            }
+        }
+    }
+}
