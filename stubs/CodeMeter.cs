@@ -9,27 +9,42 @@ using System.Linq;
 
 namespace CodeMeter
 {
+    /// <summary>
+    /// Which CodeMeter subsystem an access goes to.
+    /// </summary>
     public enum CmAccessOption
     {
         DefaultAccess,
         CM_ACCESS_LOCALONLY
     }
 
+    /// <summary>
+    /// How boxes are listed.
+    /// </summary>
     public enum CmGetBoxesOption
     {
         CM_GBX_FIRST
     }
 
+    /// <summary>
+    /// Which entries of a box are listed.
+    /// </summary>
     public enum CmGetBoxContentsOption
     {
         CM_GBC_LICENSE
     }
 
+    /// <summary>
+    /// What a remote context file holds.
+    /// </summary>
     public enum CmGetContextFileOption
     {
         DefaultContext
     }
 
+    /// <summary>
+    /// The error of the last call.
+    /// </summary>
     public enum CmErrorCode
     {
         CMERROR_NO_ERROR,
@@ -46,13 +61,22 @@ namespace CodeMeter
         internal ushort? Licence { get; set; }
     }
 
+    /// <summary>
+    /// A licence entry of a box.
+    /// </summary>
     public class CmBoxEntry
     {
         public ushort FirmAccessCounter { get; set; }
     }
 
+    /// <summary>
+    /// What CmAccess opens: the subsystem, or a firm code in a box.
+    /// </summary>
     public class CmAccess
     {
+        /// <summary>
+        /// How the access is made.
+        /// </summary>
         [Flags]
         public enum Option
         {
@@ -66,6 +90,9 @@ namespace CodeMeter
         public CmBoxInfo BoxInfo { get; set; }
     }
 
+    /// <summary>
+    /// What CmAccess2 opens: a firm code and product code in any box.
+    /// </summary>
     public class CmAccess2
     {
         public CmAccess.Option Ctrl { get; set; }
@@ -81,6 +108,9 @@ namespace CodeMeter
         internal CmBoxInfo Box { get; set; }
     }
 
+    /// <summary>
+    /// The CodeMeter calls, answered from CODEMETER_BOXES.
+    /// </summary>
     public class Api
     {
         private const uint LICENSED_FIRM_CODE = 102329;

@@ -6,6 +6,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 
+/// <summary>
+/// Composes a mail in the mail client.
+/// </summary>
 public class MAPI
 {
     // Simple MAPI's code for an attachment that cannot be found.

@@ -7,6 +7,9 @@ using System.Linq;
 
 namespace System.Management
 {
+    /// <summary>
+    /// Thrown when a WMI property cannot be read.
+    /// </summary>
     public class ManagementException : Exception
     {
         public ManagementException(string message) : base(message)
@@ -14,6 +17,9 @@ namespace System.Management
         }
     }
 
+    /// <summary>
+    /// A WMI namespace to query.
+    /// </summary>
     public class ManagementScope
     {
         public ManagementScope(string path, object options)
@@ -25,6 +31,9 @@ namespace System.Management
         }
     }
 
+    /// <summary>
+    /// A WQL query.
+    /// </summary>
     public class ObjectQuery
     {
         public ObjectQuery(string queryString)
@@ -32,6 +41,9 @@ namespace System.Management
         }
     }
 
+    /// <summary>
+    /// A WMI instance and its properties.
+    /// </summary>
     public class ManagementObject
     {
         private readonly Dictionary<string, object> _properties = new Dictionary<string, object>();
@@ -64,6 +76,9 @@ namespace System.Management
         }
     }
 
+    /// <summary>
+    /// Runs a query; answers the FirewallProduct instances of FIREWALL_PRODUCTS.
+    /// </summary>
     public class ManagementObjectSearcher
     {
         public ManagementObjectSearcher(ManagementScope scope, ObjectQuery query)

@@ -6,6 +6,9 @@ using System.Linq;
 
 namespace System.ServiceProcess
 {
+    /// <summary>
+    /// The state of a Windows service.
+    /// </summary>
     public enum ServiceControllerStatus
     {
         Stopped = 1,
@@ -17,6 +20,9 @@ namespace System.ServiceProcess
         Paused = 7
     }
 
+    /// <summary>
+    /// A Windows service, read from WINDOWS_SERVICES.
+    /// </summary>
     public class ServiceController
     {
         public string DisplayName { get; private set; }

@@ -10,6 +10,9 @@ using Xunit;
 
 namespace DongleSupportTool.Tests
 {
+    /// <summary>
+    /// The library's two ways of sending a support mail.
+    /// </summary>
     public class MailTests
     {
         [Fact]

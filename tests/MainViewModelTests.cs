@@ -8,6 +8,9 @@ using Xunit;
 
 namespace DongleSupportTool.Tests
 {
+    /// <summary>
+    /// The main window's view models: start, Execute all and a row's commands.
+    /// </summary>
     public class MainViewModelTests
     {
         [Fact]

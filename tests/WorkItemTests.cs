@@ -11,6 +11,9 @@ using Xunit;
 
 namespace DongleSupportTool.Tests
 {
+    /// <summary>
+    /// Runs each work item through Execute against the stand-ins and loopback servers.
+    /// </summary>
     public class WorkItemTests
     {
         private readonly ITextService _texts = TestSupport.Texts();
