@@ -26,6 +26,7 @@ namespace DongleSupportToolLib
                 CodeMeter.CmBoxInfo[] boxInfos = cmApi.CmGetBoxes(cmHandle, CodeMeter.CmGetBoxesOption.CM_GBX_FIRST);
                 if (0 == boxInfos.Length)
                 {
+                    cmApi.CmRelease(cmHandle);
                     break;
                 }
 
@@ -70,11 +71,13 @@ namespace DongleSupportToolLib
                 // A box without entries for this firm code yields false with fac left at 0.
                 if (0 == boxEntries.Length)
                 {
+                    cmApi.CmRelease(cmHandle);
                     return false;
                 }
 
                 fac = boxEntries[0].FirmAccessCounter;
 
+                cmApi.CmRelease(cmHandle);
                 return true;
             }
 
@@ -83,8 +86,8 @@ namespace DongleSupportToolLib
 
 
         /// <summary>
-        /// Returns false and leaves boxInfos null when the subsystem cannot be opened; on success
-        /// the handle stays open.
+        /// Returns false and leaves boxInfos null when the subsystem cannot be opened; an opened
+        /// handle is released again on every path.
         /// </summary>
         public static bool TryGetBoxListing(CodeMeter.CmAccessOption subsystem, out CodeMeter.CmBoxInfo[] boxInfos)
         {
@@ -114,9 +117,11 @@ namespace DongleSupportToolLib
                     return false;
                 }
 
+                cmApi.CmRelease(cmHandle);
                 return false;
             }
 
+            cmApi.CmRelease(cmHandle);
             return true;
         }
 

@@ -40,14 +40,18 @@ namespace DongleSupportToolLib
             System.Net.Mail.MailAddress to = new System.Net.Mail.MailAddress("dongle.support@talsanix.example");
 
 
-            System.Net.Mail.MailMessage message = new System.Net.Mail.MailMessage(from, to);
-            message.Subject = string.Format("Dongle locked! ID: {0}", content.DongleId);
-            message.Body = "This dongle is locked";
-            message.SubjectEncoding = Encoding.UTF8;
-            message.BodyEncoding = Encoding.UTF8;
+            // Both are disposed, sent or not, so the zip file is closed again.
+            using (System.Net.Mail.MailMessage message = new System.Net.Mail.MailMessage(from, to))
+            using (System.Net.Mail.Attachment attachment = new System.Net.Mail.Attachment(content.ZipFilePath))
+            {
+                message.Subject = string.Format("Dongle locked! ID: {0}", content.DongleId);
+                message.Body = "This dongle is locked";
+                message.SubjectEncoding = Encoding.UTF8;
+                message.BodyEncoding = Encoding.UTF8;
 
-            message.Attachments.Add(new System.Net.Mail.Attachment(content.ZipFilePath));
-            _smtpClient.Send(message);
+                message.Attachments.Add(attachment);
+                _smtpClient.Send(message);
+            }
         }
 
 

@@ -4,7 +4,7 @@ using Ionic.Zip;
 namespace DongleSupportToolLib
 {
     /// <summary>
-    /// Collects files into one archive that is written only when Zip is called.
+    /// Collects files into one archive that is written, and then released, only when Zip is called.
     /// </summary>
     public class Zipper
     {
@@ -46,7 +46,10 @@ namespace DongleSupportToolLib
 
         public void Zip()
         {
-            _zipFile.Save(FileToZip);
+            using (_zipFile)
+            {
+                _zipFile.Save(FileToZip);
+            }
         }
 
         public void AddFolder(string folder)

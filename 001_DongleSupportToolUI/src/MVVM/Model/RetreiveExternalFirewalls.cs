@@ -70,34 +70,45 @@ namespace DongleSupportTool.UI.MVVM.Model
 			ManagementScope scope = new ManagementScope(String.Format("\\\\{0}\\root\\{1}", "localhost", wmiNamespace), null);
 			scope.Connect();
 			ObjectQuery query = new ObjectQuery("SELECT * FROM FirewallProduct");
-			ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query);
-			List<ExternalFirewall> _Firewalls = new List<ExternalFirewall>();
-			foreach (ManagementObject instance in searcher.Get())
+			// The searcher, its results and each instance hold WMI resources until disposed.
+			using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query))
+			using (ManagementObjectCollection instances = searcher.Get())
 			{
-				ExternalFirewall fw = new ExternalFirewall();
-				var displayName= instance.GetPropertyValue("displayName");
-				try
+				List<ExternalFirewall> _Firewalls = new List<ExternalFirewall>();
+				foreach (ManagementObject instance in instances)
 				{
-					// If the name cannot be read, the entry is still added with no name and no
-					// enabled state.
-					fw.Name = (string)instance["displayName"];
-					try
+					using (instance)
 					{
-						fw.Enabled = (bool) instance["enabled"];
-					}
-					catch (ManagementException ex)
-					{
-						Log4NetLogger.LogError(String.Format("Failed to get enabled for FirewallProduct. {0}", ex.Message));
-					}
-				}
-				catch (ManagementException ex)
-				{
-					Log4NetLogger.LogError(String.Format("Failed to get displayName for FirewallProduct. {0}", ex.Message));
-				}
+						ExternalFirewall fw = new ExternalFirewall();
+						var displayName= instance.GetPropertyValue("displayName");
+						try
+						{
+							// If the name cannot be read, the entry is still added with no name and no
+							// enabled state.
+							fw.Name = (string)instance["displayName"];
+							try
+							{
+								// SecurityCenter2 has no enabled property; bits 12 to 15 of its
+								// productState are 1 while the product is on.
+								fw.Enabled = windowsVer > 5
+									? ((Convert.ToUInt32(instance["productState"]) >> 12) & 0xF) == 1
+									: (bool) instance["enabled"];
+							}
+							catch (ManagementException ex)
+							{
+								Log4NetLogger.LogError(String.Format("Failed to get enabled for FirewallProduct. {0}", ex.Message));
+							}
+						}
+						catch (ManagementException ex)
+						{
+							Log4NetLogger.LogError(String.Format("Failed to get displayName for FirewallProduct. {0}", ex.Message));
+						}
 
-				_Firewalls.Add(fw);
+						_Firewalls.Add(fw);
+					}
+				}
+				return _Firewalls;
 			}
-			return _Firewalls;
 		}
 	}
 }

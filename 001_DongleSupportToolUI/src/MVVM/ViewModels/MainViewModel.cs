@@ -22,9 +22,9 @@ namespace DongleSupportTool.UI.MVVM.ViewModels
 		// ctor
 	    public MainViewModel()
 	    {
-		    // Texts.xml is resolved against the current working directory, not the executable's
-		    // folder, so starting the tool from another directory changes which file is read.
-		    var filePath = System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "Texts.xml");
+		    // Texts.xml is resolved against the executable's folder, so the tool reads the same file
+		    // whichever directory it is started from.
+		    var filePath = System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Texts.xml");
 			ITextService textService = new XmlTextService(filePath);
 		    // Initialize must run before any work item is built, because several constructors read
 		    // texts immediately.
