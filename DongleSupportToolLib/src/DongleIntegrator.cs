@@ -110,8 +110,8 @@ namespace DongleSupportToolLib
             // An empty listing always returns false, whatever the last error code is.
             if (0 == boxInfos.Length)
             {
-                var verify = cmApi.CmGetLastErrorCode();
-                if (CodeMeter.CmErrorCode.CMERROR_DONGLE_NOT_FOUND != verify)
+                var errorCode = cmApi.CmGetLastErrorCode();
+                if (CodeMeter.CmErrorCode.CMERROR_DONGLE_NOT_FOUND != errorCode)
                 {
                     cmApi.CmRelease(cmHandle);
                     return false;

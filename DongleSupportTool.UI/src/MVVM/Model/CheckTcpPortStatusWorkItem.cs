@@ -12,7 +12,7 @@ namespace DongleSupportTool.UI.MVVM.Model
 		public CheckTcpPortStatusWorkItem(int tcpPort,  string host, Services.ITextService textService)
 			: base(textService)
 		{
-			TCP_PORT = tcpPort;
+			_tcpPort = tcpPort;
 		    _host = host;
 			FailedMessage = _textService.GetText(6);
 		}
@@ -33,7 +33,7 @@ namespace DongleSupportTool.UI.MVVM.Model
         /// The title shows only the port, so checks of the same port on different hosts look the
         /// same.
         /// </summary>
-        public override string WorkTitle { get { return string.Format("Check TCP Port {0}", TCP_PORT); } }
+        public override string WorkTitle { get { return string.Format("Check TCP Port {0}", _tcpPort); } }
 
 		#endregion
 
@@ -67,17 +67,17 @@ namespace DongleSupportTool.UI.MVVM.Model
 
         private void HandlePortIsOpen()
         {
-            Message = string.Format("Port {0} is available for communication", TCP_PORT);
+            Message = string.Format("Port {0} is available for communication", _tcpPort);
             Status = WorkItemStatus.Succeeded;
         }
 
         private void HandlePortIsBlocked()
         {
             Status = WorkItemStatus.Failed;
-            Message = string.Format("Port {0} is blocked", TCP_PORT);
+            Message = string.Format("Port {0} is blocked", _tcpPort);
         }
 
-        readonly int TCP_PORT;
+        readonly int _tcpPort;
         string _host;
 
         private bool IsPortBlocked()
@@ -92,11 +92,11 @@ namespace DongleSupportTool.UI.MVVM.Model
             {
                 // A refused or unreachable connection throws here; it is logged and reported as
                 // blocked.
-                socket.Connect(_host, TCP_PORT);
+                socket.Connect(_host, _tcpPort);
             }
             catch (SocketException e)
             {
-                Log4NetLogger.LogError(string.Format("Failed to connect to tcp port: {0}", TCP_PORT), e);
+                Log4NetLogger.LogError(string.Format("Failed to connect to tcp port: {0}", _tcpPort), e);
                 socket.Close();
                 return true;
             }

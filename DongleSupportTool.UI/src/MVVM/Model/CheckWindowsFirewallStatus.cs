@@ -35,10 +35,10 @@ namespace DongleSupportTool.UI.MVVM.Model
 		{
 			FailedMessage = _textService.GetText(12);
 
-			var start = System.Type.GetTypeFromProgID("HNetCfg.FwMgr", false);
+			var managerType = System.Type.GetTypeFromProgID("HNetCfg.FwMgr", false);
 			// The COM firewall manager is created in the constructor, so an unavailable manager
 			// fails when the list is built, not when the check runs.
-			_manager = (INetFwMgr)System.Activator.CreateInstance(start);
+			_manager = (INetFwMgr)System.Activator.CreateInstance(managerType);
 		}
 
 		public override string WorkTitle
@@ -55,8 +55,7 @@ namespace DongleSupportTool.UI.MVVM.Model
 		{
 			WindowsFirewallTest firewallState = new WindowsFirewallTest();
 			
-			bool result = _manager.LocalPolicy.CurrentProfile.FirewallEnabled;
-			firewallState.FirewallEnabled = result;
+			firewallState.FirewallEnabled = _manager.LocalPolicy.CurrentProfile.FirewallEnabled;
 
             // if firewall enabled, check communication ports
 			if (firewallState.FirewallEnabled)
@@ -88,15 +87,15 @@ namespace DongleSupportTool.UI.MVVM.Model
 
 		private TcpPortTestResult TestTcpPort(int port)
 		{
-			var start = System.Type.GetTypeFromProgID("HNetCfg.FwMgr", false);
+			var managerType = System.Type.GetTypeFromProgID("HNetCfg.FwMgr", false);
 			// A separate manager instance is created for each port test.
-			INetFwMgr manager_result = (INetFwMgr)System.Activator.CreateInstance(start);
+			INetFwMgr manager = (INetFwMgr)System.Activator.CreateInstance(managerType);
 			
 			object allowed, restricted;
 
 			// Null image name and local address ask about the port in general, for any IP version.
-			manager_result.IsPortAllowed(null, NET_FW_IP_VERSION_.NET_FW_IP_VERSION_ANY, port, null,
-			                             NET_FW_IP_PROTOCOL_.NET_FW_IP_PROTOCOL_TCP, out allowed, out restricted);
+			manager.IsPortAllowed(null, NET_FW_IP_VERSION_.NET_FW_IP_VERSION_ANY, port, null,
+			                      NET_FW_IP_PROTOCOL_.NET_FW_IP_PROTOCOL_TCP, out allowed, out restricted);
 			return new TcpPortTestResult()
 				{
 					Port = port,

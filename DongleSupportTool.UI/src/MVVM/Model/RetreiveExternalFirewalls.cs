@@ -74,7 +74,7 @@ namespace DongleSupportTool.UI.MVVM.Model
 			using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query))
 			using (ManagementObjectCollection instances = searcher.Get())
 			{
-				List<ExternalFirewall> _Firewalls = new List<ExternalFirewall>();
+				List<ExternalFirewall> firewalls = new List<ExternalFirewall>();
 				foreach (ManagementObject instance in instances)
 				{
 					using (instance)
@@ -104,10 +104,10 @@ namespace DongleSupportTool.UI.MVVM.Model
 							Log4NetLogger.LogError(String.Format("Failed to get displayName for FirewallProduct. {0}", ex.Message));
 						}
 
-						_Firewalls.Add(fw);
+						firewalls.Add(fw);
 					}
 				}
-				return _Firewalls;
+				return firewalls;
 			}
 		}
 	}

@@ -43,7 +43,7 @@ namespace DongleSupportTool.UI.MVVM.Model
 
 			Log4NetLogger.LogInfo(String.Format("Path to zip: {0}", destinationZip));
 
-			Zipper log= new Zipper(destinationZip);
+			Zipper zipper = new Zipper(destinationZip);
 			// Recorded before zipping, so Reset can still remove a partly written archive if
 			// zipping throws.
 			_logsTempFile = new FileInfo(destinationZip);
@@ -58,35 +58,35 @@ namespace DongleSupportTool.UI.MVVM.Model
 
 		    // Only files named as.log* directly matched by this filter in the all-users data
 		    // folder are included.
-		    log.AddFilesFilter(commonAppData, "as.log*");
+		    zipper.AddFilesFilter(commonAppData, "as.log*");
 			// UserMessage (dongle)
 		    var userMessageDir = Path.Combine(appData, "UserMessage (dongle)");
-		    log.AddFolder(userMessageDir);
+		    zipper.AddFolder(userMessageDir);
 
-		    // Talsanixe
+		    // Talsanix
 		    string talsanixLogFolder = Path.Combine(appData, "Talsanix");
 		    // Each product's AppLog files go under a folder of the same name in the archive; a
 		    // missing folder adds nothing.
-		    log.AddFiles(GetAppLogFilesFromFolder(talsanixLogFolder), "Talsanix");
+		    zipper.AddFiles(GetAppLogFilesFromFolder(talsanixLogFolder), "Talsanix");
 
 			// Delphi
 			string delphiLogFolder = Path.Combine(appData, "Delphi");
-			log.AddFiles(GetAppLogFilesFromFolder(delphiLogFolder), "Delphi");
+			zipper.AddFiles(GetAppLogFilesFromFolder(delphiLogFolder), "Delphi");
 
 			// Eclipse
 			string eclipseLogFolder = Path.Combine(appData, "Eclipse");
-			log.AddFiles(GetAppLogFilesFromFolder(eclipseLogFolder), "Eclipse");
+			zipper.AddFiles(GetAppLogFilesFromFolder(eclipseLogFolder), "Eclipse");
 
 			// Opus
 			string opusLogFolder = Path.Combine(appData, "Opus");
-			log.AddFiles(GetAppLogFilesFromFolder(opusLogFolder), "Opus");
+			zipper.AddFiles(GetAppLogFilesFromFolder(opusLogFolder), "Opus");
 
 			// DrarevexDiagnostic
 			string drarevexDiagLogFolder = Path.Combine(appData, "DrarevexDiagnostic");
-			log.AddFiles(GetAppLogFilesFromFolder(drarevexDiagLogFolder), "DrarevexDiagnostic");
+			zipper.AddFiles(GetAppLogFilesFromFolder(drarevexDiagLogFolder), "DrarevexDiagnostic");
 
             Console.WriteLine("Compressing logs");
-			log.Zip();
+			zipper.Zip();
 
 	        // Always true; any failure surfaces as an exception from DoWork instead of a false
 	        // result.
